@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.IO.Ports;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace VCOMHelpers
@@ -40,9 +43,11 @@ namespace VCOMHelpers
 
         public static int SortPorts(SerialPort x, SerialPort y)
         {
-            // Drops the first three characters (the "COM" in names like "COM12") and parses the
-            // rest as a number, so COM12 ranks above COM3 rather than below it.
-            if (Convert.ToDouble(x.PortName[3..]) < Convert.ToDouble(y.PortName[3..]))
+            // Parses the digits that end the name (as in "COM12" or "/dev/ttyS0") as a number, so
+            // COM12 ranks above COM3 rather than below it; a name with none counts as 0.
+            double.TryParse(Regex.Match(x.PortName, @"\d+$").Value, out double a);
+            double.TryParse(Regex.Match(y.PortName, @"\d+$").Value, out double b);
+            if (a < b)
             {
                 // Returning 1 when x has the lower number puts higher port numbers first.
                 return 1;
@@ -57,13 +62,16 @@ namespace VCOMHelpers
             this SerialPort port)
         {
             byte[] buffer = new byte[1];
+            char[] chars = new char[port.Encoding.GetMaxCharCount(1)];
+            Decoder decoder = port.Encoding.GetDecoder();
             string ret = String.Empty;
 
             while (true)
             {
                 // Reads one byte at a time so nothing past the newline is taken from the stream.
-                await port.BaseStream.ReadAsync(buffer, 0, 1);
-                ret += port.Encoding.GetString(buffer);
+                if (await port.BaseStream.ReadAsync(buffer, 0, 1) == 0)
+                    throw new EndOfStreamException();
+                ret += new string(chars, 0, decoder.GetChars(buffer, 0, 1, chars, 0));
 
                 if (ret.EndsWith(port.NewLine))
                     return ret[..^(port.NewLine.Length)];

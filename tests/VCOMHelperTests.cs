@@ -36,6 +36,10 @@ namespace VCOMHelpers.Tests
             List<SerialPort> ports = new() { new SerialPort("COM3"), new SerialPort("COM12"), new SerialPort("COM1") };
             ports.Sort(VCOMHelper.SortPorts);
             Assert.Equal(new[] { "COM12", "COM3", "COM1" }, ports.ConvertAll(p => p.PortName));
+
+            ports = new() { new SerialPort("/dev/ttyS0"), new SerialPort("/dev/ttyUSB1") };
+            ports.Sort(VCOMHelper.SortPorts);
+            Assert.Equal(new[] { "/dev/ttyUSB1", "/dev/ttyS0" }, ports.ConvertAll(p => p.PortName));
         }
 
         [Fact]
